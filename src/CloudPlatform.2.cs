@@ -2,7 +2,7 @@ using HotFix;
 using UnityEngine;
 using UnityEngine.Networking;
 using Cysharp.Threading.Tasks;
-using DltFramework;
+using VallezaFramework;
 using HoloToolkit.UI.InteractableEvents;
 using Microsoft.MixedReality.Toolkit.UI;
 

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Cysharp.Threading.Tasks;
-using DltFramework;
+using VallezaFramework;
 using Microsoft.MixedReality.Toolkit.UI;
 using QRTracking;
 using TMPro;
@@ -217,7 +217,7 @@ public class ModelSelectSceneComponent : SceneComponent
     /// cleared first, so the call reports false and resets the device to its plain state.
     /// </summary>
     [AddListenerEvent]
-    private bool GetBtnState(string type, bool isAuto)
+    private bool GetBtnState(string type, bool isAuto = true)
     {
         // Uses the index set by the last button release; it is 1-based, so 0 would throw here.
         OperationInfo info = operationData[Singleton<ModelSelectFrameComponent>.Instance.modelIndex - 1];
