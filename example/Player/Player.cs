@@ -23,6 +23,7 @@ public class Player
     private readonly TextWriter output;
     private readonly SceneBuilder scene;
     private Dictionary<string, string> last = new Dictionary<string, string>();
+    private bool started;
 
     public Player(TextWriter output, string storagePath, string cloudPlatformUrl)
     {
@@ -265,7 +266,7 @@ public class Player
             if (last.GetValueOrDefault(pair.Key, "hidden") != pair.Value) output.WriteLine(pair.Key + " " + pair.Value);
         foreach (var change in new[] { "shown", "hidden" })
         {
-            var names = now.Where(p => p.Key.StartsWith("entity ") && p.Value == change && last.TryGetValue(p.Key, out var old) && old != change)
+            var names = now.Where(p => p.Key.StartsWith("entity ") && p.Value == change && last.GetValueOrDefault(p.Key, started ? "hidden" : change) != change)
                 .Select(p => p.Key.Substring(7)).ToList();
             if (names.Count > 0) output.WriteLine("entities " + change + ": " + string.Join(", ", names));
         }
@@ -273,5 +274,6 @@ public class Player
             if (last.TryGetValue(pair.Key, out var old) ? old != pair.Value : pair.Key == "Env")
                 output.WriteLine(pair.Key + ": " + (pair.Key == "Env" ? pair.Value : "\"" + old + "\" -> \"" + pair.Value + "\""));
         last = now;
+        started = true;
     }
 }

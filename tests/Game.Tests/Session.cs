@@ -43,7 +43,12 @@ public sealed class Session : IDisposable
 
     public bool Shown(string entity) => EntityFrameComponent.Instance.GetEntity(entity).gameObject.activeSelf;
 
-    public bool ViewShown<T>() where T : BaseWindow => ViewFrameComponent.Instance.GetView(typeof(T)).gameObject.activeSelf;
+    public bool ViewShown<T>() where T : BaseWindow => ViewShown(typeof(T));
+
+    public bool ViewShown(Type view) => ViewFrameComponent.Instance.GetView(view).gameObject.activeSelf;
+
+    /// <summary>The text of the first text component at or under the object.</summary>
+    public static string TextOf(Transform t) => t.GetComponentInChildren<UnityEngine.UI.Text>(true)?.text ?? t.GetComponentInChildren<TMPro.TMP_Text>(true).text;
 
     public T Component<T>() where T : Component => DataFrameComponent.Hierarchy_GetAllObjectsInScene<T>()[0];
 
