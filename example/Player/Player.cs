@@ -147,23 +147,19 @@ public class Player
         PlayerLoop.SceneComponents(true).FirstOrDefault(c => c.GetType().Name == typeName)
         ?? throw new ArgumentException("no component " + typeName + " in the scene");
 
-    private static Type MemberType(object target, string name)
-    {
-        var member = target.GetType().GetMember(name, Members).FirstOrDefault() ?? throw new ArgumentException("no member " + name);
-        return member is FieldInfo f ? f.FieldType : ((PropertyInfo)member).PropertyType;
-    }
+    private static MemberInfo Member(object target, string name) =>
+        target.GetType().GetMember(name, Members).FirstOrDefault() ?? throw new ArgumentException("no member " + name);
 
-    private static object GetMember(object target, string name)
-    {
-        var member = target.GetType().GetMember(name, Members).FirstOrDefault() ?? throw new ArgumentException("no member " + name);
-        return member is FieldInfo f ? f.GetValue(target) : ((PropertyInfo)member).GetValue(target);
-    }
+    private static Type MemberType(object target, string name) =>
+        Member(target, name) is FieldInfo f ? f.FieldType : ((PropertyInfo)Member(target, name)).PropertyType;
+
+    private static object GetMember(object target, string name) =>
+        Member(target, name) is FieldInfo f ? f.GetValue(target) : ((PropertyInfo)Member(target, name)).GetValue(target);
 
     private static void SetMember(object target, string name, object value)
     {
-        var member = target.GetType().GetMember(name, Members).First();
-        if (member is FieldInfo f) f.SetValue(target, value);
-        else ((PropertyInfo)member).SetValue(target, value);
+        if (Member(target, name) is FieldInfo f) f.SetValue(target, value);
+        else ((PropertyInfo)Member(target, name)).SetValue(target, value);
     }
 
     /// <summary>Text, numbers, booleans, enums, "x,y,z", object or asset names, comma-separated names for a list.</summary>

@@ -16,8 +16,6 @@ namespace UnityEngine.Networking
         public string method { get; set; } = "GET";
         public UploadHandler uploadHandler { get; set; }
         public DownloadHandler downloadHandler { get; set; }
-        public long responseCode { get; private set; }
-        public string error { get; private set; }
 
         public void SetRequestHeader(string name, string value) => headers[name] = value;
 
@@ -33,14 +31,12 @@ namespace UnityEngine.Networking
                     if (!request.Headers.TryAddWithoutValidation(header.Key, header.Value))
                         request.Content.Headers.TryAddWithoutValidation(header.Key, header.Value);
                 using HttpResponseMessage response = client.Send(request);
-                responseCode = (long)response.StatusCode;
                 byte[] body = response.Content.ReadAsByteArrayAsync().GetAwaiter().GetResult();
                 if (downloadHandler != null) downloadHandler.data = body;
-                if (!response.IsSuccessStatusCode) error = "HTTP/1.1 " + responseCode;
             }
             catch (Exception e)
             {
-                error = e.Message;
+                Debug.LogError(url + ": " + e.Message);
             }
             return new UnityWebRequestAsyncOperation(this);
         }

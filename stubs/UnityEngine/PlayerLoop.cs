@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine (UnityEngine): the player loop on one thread with a simulated
-// clock, and Time, Application, Debug and Random.
+// clock, and Application, Debug and Random.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -159,12 +159,6 @@ namespace UnityEngine
                 }
             }
         }
-    }
-
-    public static class Time
-    {
-        public static float time => PlayerLoop.nowMs / 1000f;
-        public static float deltaTime => PlayerLoop.FrameMilliseconds / 1000f;
     }
 
     public static class Application
