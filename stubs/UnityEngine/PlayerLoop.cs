@@ -81,7 +81,7 @@ namespace UnityEngine
             toDestroy.Clear();
         }
 
-        private static bool Runs(MonoBehaviour b) => b && b.enabled && b.gameObject.activeInHierarchy && b.gameObject.InScene;
+        private static bool Runs(MonoBehaviour b) => b && b.enabled && b.gameObject.activeInHierarchy;
 
         private static void DestroyNow(Object obj)
         {
