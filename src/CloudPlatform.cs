@@ -22,7 +22,7 @@ public class CloudPlatform
 
         // The request is sent whatever its outcome and only the body text is returned, so callers
         // get an empty or error body rather than an exception on HTTP failure.
-        var webRequest = new UnityWebRequest();
+        using var webRequest = new UnityWebRequest();
         webRequest.SetRequestHeader("Content-Type", string.Format("{0};charset={1}", "application/json", "utf-8"));
         webRequest.uploadHandler = new UploadHandlerRaw(System.Text.Encoding.UTF8.GetBytes(requestJsonData));
         webRequest.method = "POST";
@@ -40,7 +40,7 @@ public class CloudPlatform
     public static async UniTask<string> SendRequest(string url, Dictionary<string, string> requestData)
     {
 
-        var webRequest = new UnityWebRequest();
+        using var webRequest = new UnityWebRequest();
         webRequest.SetRequestHeader("Content-Type", string.Format("{0};charset={1}", "application/json", "utf-8"));
         webRequest.method = "POST";
         // Parameters go into the query string, not the body; this overload attaches no upload
@@ -59,8 +59,7 @@ public class CloudPlatform
     /// <param name="userId">用户id</param>
     /// <returns></returns>
     public static async UniTask<string> StartExperiment(string experimentUrl,string itemID,string userId) {
-        // Values are appended to the query unencoded, so an id with '&', '=' or spaces would split
-        // or corrupt the query.
+        // Values are escaped into the query, so an id with '&', '=' or spaces stays one value.
         Dictionary<string, string> requestData = new Dictionary<string, string>(){
             {"itemID", itemID },
             {"subID", "0" },
@@ -106,10 +105,9 @@ public class CloudPlatform
             {
                 result = result + "&";
             }
-            result = result + attribute.Key + '=' + attribute.Value;
+            result = result + attribute.Key + '=' + Uri.EscapeDataString(attribute.Value ?? string.Empty);
         }
-        // Unescape turns backslash escapes in keys or values into their characters, so a literal
-        // backslash sequence in the data is altered.
+        // Values are escaped first and hold no backslash, so Unescape leaves them as they are.
         return Regex.Unescape(result);
     }
 

@@ -71,10 +71,10 @@ public class DeviceToolTipSceneComponent : SceneComponent
             interactable.InteractableEvents.Add(new InteractableEvent() { ReceiverType = typeof(InteractableOnFocusReceiver) });
             interactable.InteractableEvents.Add(new InteractableEvent() { ReceiverType = typeof(InteractableOnPressReceiver) });
 
-            // Without a template the whole method returns, so objects later in toolTipObjs get no
-            // setup at all.
+            // Without a template this object gets no tooltip; later objects in toolTipObjs still get
+            // their setup.
             if (templeToolTip == null)
-                return;
+                continue;
             GameObject toolGo;
             // Reusing an existing ToolTipParent keeps repeated setup from creating extra parents.
             if (obj.transform.Find("ToolTipParent") == false)
@@ -99,9 +99,8 @@ public class DeviceToolTipSceneComponent : SceneComponent
             }
             else
             {
-                // The search runs from obj rather than toolGo, so a ToolTip elsewhere under obj
-                // could be taken instead.
-                toolObj = obj.GetComponentInChildren<ToolTip>(true).transform.gameObject;
+                // The search runs from toolGo, so a ToolTip elsewhere under obj is not taken.
+                toolObj = toolGo.GetComponentInChildren<ToolTip>(true).transform.gameObject;
             }
             toolObj.transform.localPosition = Vector3.zero;
             //设置显示的信息

@@ -21,7 +21,7 @@ public class HandMenuSceneComponent : SceneComponent, IQRCode
         OnAddListener();
     }
 
-    public override void EndComponent() { }
+    public override void EndComponent() { OnRemoveListener(); }
 
     #region 手势菜单隐藏及显示
 

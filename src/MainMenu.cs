@@ -208,6 +208,8 @@ public class MainMenu : BaseWindow
         // The same delegates as in Init are passed so that the matching handlers are removed.
         MRTKButtonListener.RemoveListener(_operation1Interactable, _operation1PressableButtonHoloLens2, OnOperation1Enter, OnOperation1Exit, OnInteractablePressed, OnOperation1Release);
         MRTKButtonListener.RemoveListener(_operation2Interactable, _operation2PressableButtonHoloLens2, OnOperation2Enter, OnOperation2Exit, OnInteractablePressed, OnOperation2Release);
+        MRTKButtonListener.RemoveListener(_systemSettingInteractable, _systemSettingPressableButtonHoloLens2, OnSystemSettingEnter, OnSystemSettingExit, OnInteractablePressed, OnSystemSettingRelease);
+        MRTKButtonListener.RemoveListener(_returnInteractable, _returnPressableButtonHoloLens2, OnReturnEnter, OnReturnExit, OnInteractablePressed, OnReturnRelease);
     }
 
     #endregion

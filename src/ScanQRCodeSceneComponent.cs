@@ -12,6 +12,7 @@ public class ScanQRCodeSceneComponent : SceneComponent
 {
     private Interactable ScanQRCodeSure;
     private bool Init;
+    private bool isFirstScanWaiting;
     /// <summary>
     /// Prefab that is spawned where a code is found, also used by the simulated scan.
     /// </summary>
@@ -63,9 +64,10 @@ public class ScanQRCodeSceneComponent : SceneComponent
     public void QRManagerInit(GameObject qrcode,int timeBefore) {
         QRCodesManager qrCodesManager = FindObjectOfType<QRCodesManager>();
         if (qrCodesManager == null) {
-            // With no manager in the scene, this object is copied under MixedRealitySceneContent
-            // and the manager is added to the copy.
-            GameObject qrObj = Instantiate(this.gameObject,GameObject.Find("MixedRealitySceneContent").transform);
+            // With no manager in the scene, a new object is made under MixedRealitySceneContent
+            // and the manager is added to it.
+            GameObject qrObj = new GameObject("QRCodesManager");
+            qrObj.transform.SetParent(GameObject.Find("MixedRealitySceneContent").transform);
             qrCodesManager = qrObj.AddComponent<QRCodesManager>();
         }
         qrCodesManager.gameObject.AddComponent<QRCodesVisualizer>();
@@ -103,6 +105,7 @@ public class ScanQRCodeSceneComponent : SceneComponent
         GameObject go = new GameObject();
         go.name = "QRCodesManager";
         go.AddComponent<QRCodesManager>();
+        go.AddComponent<QRCodesVisualizer>().qrCodePrefab = quCodePre;
         QRCodesManager.Instance.isRecogniszeSucceed = GetIsFirstScan();
     }
 
@@ -123,14 +126,17 @@ public class ScanQRCodeSceneComponent : SceneComponent
             // frame sends UpdateScan instead.
             if (!Singleton<ModelSelectFrameComponent>.Instance.scanList[Singleton<ModelSelectFrameComponent>.Instance.modelIndex - 1])
             {
+                // Update is async void, so frames keep running during this wait; they return here
+                // until the flag is set below, so the first scan is handled once.
+                if (isFirstScanWaiting) return;
+                isFirstScanWaiting = true;
                 DisplayEntity(true, "QRCode");
-                // Update is async void, so frames keep running during this wait and the check
-                // above is seen again until the flag is set below.
                 await UniTask.Delay(500);
                 string str = "显示";
                 Debug.Log(str+GetEntity<QRCode>("QRCode").transform.position.ToString());
                 ScanSuccess();
                 Singleton<ModelSelectFrameComponent>.Instance.scanList[Singleton<ModelSelectFrameComponent>.Instance.modelIndex - 1] = true;
+                isFirstScanWaiting = false;
             }
             else
             {

@@ -71,7 +71,7 @@ public sealed class CloudPlatformServer : IDisposable
                     answer = JsonSerializer.Serialize(new { error = "没有该实验记录: " + recordId });
                     break;
                 }
-                steps.Add(query.AllKeys.Where(k => k != "recordid").ToDictionary(k => k, k => query[k]));
+                steps.Add(query.AllKeys.Where(k => k != null && k != "recordid").ToDictionary(k => k, k => query[k]));
                 answer = JsonSerializer.Serialize(new { recordid = recordId, steps }, new JsonSerializerOptions { Encoder = System.Text.Encodings.Web.JavaScriptEncoder.UnsafeRelaxedJsonEscaping });
                 break;
             default:

@@ -7,7 +7,7 @@ using System.Text;
 
 namespace UnityEngine.Networking
 {
-    public class UnityWebRequest
+    public class UnityWebRequest : IDisposable
     {
         private static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
         private readonly Dictionary<string, string> headers = new Dictionary<string, string>();
@@ -18,6 +18,9 @@ namespace UnityEngine.Networking
         public DownloadHandler downloadHandler { get; set; }
 
         public void SetRequestHeader(string name, string value) => headers[name] = value;
+
+        /// <summary>Nothing native is held here: each answer is read whole while it is sent.</summary>
+        public void Dispose() { }
 
         public UnityWebRequestAsyncOperation SendWebRequest()
         {

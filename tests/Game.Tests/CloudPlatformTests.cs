@@ -32,8 +32,9 @@ public class CloudPlatformTests
             Assert.Contains("/experiment?itemID=1849&subID=0&userAutoid=1&key=YOUR_PLATFORM_KEY", s.Do("call CloudPlatformSceneComponent StartExperiment"));
             Assert.Equal("1", s.Component<CloudPlatformSceneComponent>().recordId);
             string printed = s.Do("call CloudPlatformSceneComponent ExpStep 1 5 操作记录 10");
-            Assert.Contains("/expstep?recordid=1&stepnum=1&stepscore=10&stepdesc=操作记录&totalScore=10&mode=3&type=study", printed);
+            Assert.Contains("/expstep?recordid=1&stepnum=1&stepscore=10&stepdesc=%E6%93%8D%E4%BD%9C%E8%AE%B0%E5%BD%95&totalScore=10&mode=3&type=study", printed);
             Assert.Contains("{\"recordid\":\"1\",\"steps\":[{\"stepnum\":\"1\",\"stepscore\":\"10\",\"stepdesc\":\"操作记录\"", printed);
+            Assert.Contains("{\"stepnum\":\"2\",\"stepscore\":\"10\",\"stepdesc\":\"加热&保温\"", s.Do("call CloudPlatformSceneComponent ExpStep 2 5 加热&保温 10"));
         }
     }
 

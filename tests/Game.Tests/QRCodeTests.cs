@@ -1,5 +1,7 @@
+using System.Text.RegularExpressions;
 using QRTracking;
 using UnityEngine;
+using VallezaFramework;
 using Xunit;
 
 public class QRCodeTests
@@ -18,7 +20,8 @@ public class QRCodeTests
         s.Do("press InKind", "press ModelBtn1");
         Assert.True(s.ViewShown<ScanQRCodeTips>());
         Assert.True(QRCodesManager.Instance.IsTracking);
-        s.Do("qr station-1 2 0 3 90", "wait 1");
+        string printed = s.Do("qr station-1 2 0 3 90", "wait 1");
+        Assert.Single(Regex.Matches(printed, "log: 显示"));
         Assert.True(s.Shown("QRCode"));
         Assert.Equal(new Vector3(2, 0, 3), ModelSelectFrameComponent.Instance.scanPos[0]);
         Assert.True(ModelSelectFrameComponent.Instance.scanList[0]);
@@ -59,6 +62,25 @@ public class QRCodeTests
         Assert.Equal(new Vector3(2, 0, 3), ModelSelectFrameComponent.Instance.scanPos[0]);
         Assert.Equal(new Vector3(2, 0, 3), s.Find("QRCode(Clone)").transform.position);
         Assert.Equal(90f, s.Find("QRCode(Clone)").transform.eulerAngles.y, 3);
+    }
+
+    [Fact]
+    public void WithoutAManagerInTheSceneOneIsMadeAndTheScanIsHandledOnce()
+    {
+        using var s = new Session(beforeStart: p => p.Find("QRCodesManager").SetActive(false));
+        Assert.Single(DataFrameComponent.Hierarchy_GetAllObjectsInScene<ScanQRCodeSceneComponent>());
+        string printed = s.Do("press InKind", "press ModelBtn1", "qr station-1 2 0 3 90", "wait 1");
+        Assert.Single(Regex.Matches(printed, "log: 显示"));
+        Assert.True(s.ViewShown<NormalRun>());
+    }
+
+    [Fact]
+    public void AfterTheRecognitionIsResetACodeIsStillPlaced()
+    {
+        using var s = new Session();
+        s.Do("press InKind", "press ModelBtn1", "call ScanQRCodeSceneComponent ResetRecogniszeResult", "call ScanQRCodeSceneComponent StartQRTracking", "qr station-1 2 0 3 90", "wait 1");
+        Assert.NotNull(GameObject.Find("QRCode(Clone)"));
+        Assert.True(s.ViewShown<NormalRun>());
     }
 
     [Fact]

@@ -11,12 +11,15 @@ public sealed class Session : IDisposable
 {
     public readonly string Storage = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
     private readonly string cloudUrl;
+    private readonly Action<Player> beforeStart;
     private StringWriter output;
     public Player Player { get; private set; }
 
-    public Session(string cloudUrl = "http://localhost:9")
+    /// <param name="beforeStart">changes the built scene before the app starts</param>
+    public Session(string cloudUrl = "http://localhost:9", Action<Player> beforeStart = null)
     {
         this.cloudUrl = cloudUrl;
+        this.beforeStart = beforeStart;
         Restart();
     }
 
@@ -25,6 +28,7 @@ public sealed class Session : IDisposable
     {
         output = new StringWriter();
         Player = new Player(output, Storage, cloudUrl);
+        beforeStart?.Invoke(Player);
         Player.Start();
     }
 
