@@ -36,10 +36,6 @@ public class ScanQRCodeSceneComponent : SceneComponent
         {
             Instantiate(quCodePre);
         }
-        else
-        {
-            var qrCode = GetEntity<Transform>("QRCode").gameObject;
-        }
         // The delay gives QRCodeAddToEntity.Start a chance to run and register the new entity
         // first.
         await UniTask.Delay(100);
@@ -132,8 +128,7 @@ public class ScanQRCodeSceneComponent : SceneComponent
                 isFirstScanWaiting = true;
                 DisplayEntity(true, "QRCode");
                 await UniTask.Delay(500);
-                string str = "显示";
-                Debug.Log(str+GetEntity<QRCode>("QRCode").transform.position.ToString());
+                Debug.Log("显示"+GetEntity<QRCode>("QRCode").transform.position.ToString());
                 ScanSuccess();
                 Singleton<ModelSelectFrameComponent>.Instance.scanList[Singleton<ModelSelectFrameComponent>.Instance.modelIndex - 1] = true;
                 isFirstScanWaiting = false;
