@@ -40,7 +40,6 @@ public class GameStartInitSceneComponent : SceneComponent
                 if (
                     type != typeof(BaseWindow) &&
                     type != typeof(BaseWindowGenerateScripts) &&
-                    type != typeof(BaseWindowGenerateScripts) &&
                     type != typeof(BaseWindowTemplate) &&
                     type != typeof(ChildBaseWindow) &&
                     type != typeof(SingletonBaseWindow<>)
