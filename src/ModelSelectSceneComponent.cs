@@ -291,9 +291,9 @@ public class ModelSelectSceneComponent : SceneComponent
         }
         // Called both before and after the effect is toggled, so renderers that the effect enables
         // also get the inner transparency state.
-        SetInnerTranparent(info);
+        SetInnerTransparent(info);
         DisplayEntity(info.isRun,info.effectName);
-        SetInnerTranparent(info);
+        SetInnerTransparent(info);
         return state;
     }
     
@@ -301,7 +301,7 @@ public class ModelSelectSceneComponent : SceneComponent
     /// Edits sharedMaterial, so every object using the same asset changes too. Inner parts are 40%
     /// alpha only while both show-device and run are on, otherwise opaque.
     /// </summary>
-    private void SetInnerTranparent(OperationInfo info)
+    private void SetInnerTransparent(OperationInfo info)
     {
         foreach (string materialItem in info.transparentList)
         {
